@@ -3,14 +3,11 @@ using Autodesk.AutoCAD.Runtime;
 using Acad = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.Civil.ApplicationServices;
-using Autodesk.AutoCAD.Colors;
 using Autodesk.Civil.DatabaseServices;
 using Autodesk.Civil.DatabaseServices.Styles;
 using System.Xml.Serialization;
-using Autodesk.AutoCAD.Windows;
 using WinForms = System.Windows.Forms;
 
 
@@ -29,9 +26,9 @@ namespace Autodesk.Consulting.C3D.ExportForConstruction
         {
             try
             {
-                var StartupDoc = Acad.DocumentManager.MdiActiveDocument;//Get the app Application
-                var civilDoc = CivilApplication.ActiveDocument;//Get the civil documnent
-                var transMan = StartupDoc.TransactionManager;////get the transaction
+                AcadDoc = Acad.DocumentManager.MdiActiveDocument;//Get the app Application
+                CivilDoc = CivilApplication.ActiveDocument;//Get the civil documnent
+                TM = AcadDoc.TransactionManager;////get the transaction
                 return true;
 
             }

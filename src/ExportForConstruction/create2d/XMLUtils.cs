@@ -138,6 +138,16 @@ namespace Autodesk.Consulting.C3D.ExportForConstruction
             writer.Close();
         }
 
+        public static void ReadXMLFileContents()
+        {
+            // Read the serialised List<DrawingExport> from the xml file
+
+            XmlSerializer serializer = new XmlSerializer(typeof(List<DrawingExport>));
+            StreamReader reader = new StreamReader(xmlFile);
+            dwgs = (List<DrawingExport>)serializer.Deserialize(reader);
+            reader.Close();
+        }
+
         /// <summary>
         /// Add a node to an existing xmlFile with a new node and corresponding node value.
         /// </summary>

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.Consulting.C3D.ExportForConstruction;
+using Xunit;
+
+namespace ExportForConstruction.Tests
+{
+    public class SettingsTests
+    {
+        private readonly Document doc = TestDrawing.Open(true);
+
+        [Fact]
+        public void EachDrawingsEntryComesBackAndTheOthersAreKept()
+        {
+            XMLUtils.oDocument = new Document(doc.Name.Replace("Access Road", "Other"), doc.Database);
+            XMLUtils.UpdateXMLFileContents(null, null, Commands.ReadDrawingExport());
+            XMLUtils.oDocument = doc;
+            DrawingExport dwg = Commands.ReadDrawingExport();
+            Assert.Equal("Test", dwg.CurrentCorridor);
+            dwg.CurrentCorridor = "Access Road";
+            dwg.Corridors.Add(new XMLCorridor { Name = "Access Road", FeatureLine = new List<string> { "ETW" } });
+            dwg.UseExistingAutoCADLayer = true;
+            dwg.AutoCADLayer = "SETOUT";
+            XMLUtils.UpdateXMLFileContents(null, null, dwg);
+
+            XMLUtils.dwgs.Clear();
+            dwg = Commands.ReadDrawingExport();
+            Assert.Equal("Access Road", dwg.CurrentCorridor);
+            Assert.Equal("ETW", Assert.Single(Assert.Single(dwg.Corridors).FeatureLine));
+            Assert.True(dwg.UseExistingAutoCADLayer);
+            Assert.Equal("SETOUT", dwg.AutoCADLayer);
+
+            XMLUtils.UpdateXMLFileContents(null, null, dwg);
+            XMLUtils.ReadXMLFileContents();
+            Assert.Equal(2, XMLUtils.dwgs.Count);
+            Assert.Single(XMLUtils.dwgs, entry => entry.DrawingName == doc.Name);
+        }
+    }
+}
