@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Autodesk.Civil.ApplicationServices;
 using Acad = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace Autodesk.Civil
