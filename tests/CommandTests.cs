@@ -11,7 +11,7 @@ namespace ExportForConstruction.Tests
 {
     public class CommandTests
     {
-        private readonly Document doc = TestDrawing.Open(true);
+        private readonly Document doc = TestDrawing.Open();
 
         // Runs the command and, once its dialog is shown, acts on the dialog's controls, found by name.
         private static void RunCommand(Action<Func<string, dynamic>> user)
@@ -61,7 +61,6 @@ namespace ExportForConstruction.Tests
         }
     }
 
-    // Runs before XMLUtils is first used: a command that reached it before its check would throw here.
     public class NoDrawingTests
     {
         [Fact]

@@ -64,6 +64,7 @@ namespace ExportForConstruction.Tests
         [InlineData(true, "SETOUT", "SETOUT SETOUT SETOUT")]
         [InlineData(false, "SETOUT", "C-CROWN C-CROWN S-PAD")]
         [InlineData(true, "", "C-CROWN C-CROWN S-PAD")]
+        [InlineData(true, null, "C-CROWN C-CROWN S-PAD")]
         public void BothExportsUseTheChosenLayerOnlyWhenTickedAndNotEmpty(bool useLayer, string layer, string expected)
         {
             Export("Crown", "Pad", useLayer, layer);

@@ -2,19 +2,20 @@ using System.Collections.Generic;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.Consulting.C3D.ExportForConstruction;
 using Xunit;
+using Acad = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace ExportForConstruction.Tests
 {
     public class SettingsTests
     {
-        private readonly Document doc = TestDrawing.Open(true);
+        private readonly Document doc = TestDrawing.Open();
 
         [Fact]
         public void EachDrawingsEntryComesBackAndTheOthersAreKept()
         {
-            XMLUtils.oDocument = new Document(doc.Name.Replace("Access Road", "Other"), doc.Database);
+            Acad.DocumentManager.MdiActiveDocument = new Document(doc.Name.Replace("Access Road", "Other"), doc.Database);
             XMLUtils.UpdateXMLFileContents(null, null, Commands.ReadDrawingExport());
-            XMLUtils.oDocument = doc;
+            Acad.DocumentManager.MdiActiveDocument = doc;
             DrawingExport dwg = Commands.ReadDrawingExport();
             Assert.Equal("Test", dwg.CurrentCorridor);
             dwg.CurrentCorridor = "Access Road";

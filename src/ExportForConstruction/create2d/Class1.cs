@@ -67,7 +67,7 @@ namespace Autodesk.Consulting.C3D.ExportForConstruction
                                         pl3d.SetDatabaseDefaults();
                                         pl3d = (Polyline3d)oid.GetObject(OpenMode.ForWrite);
 
-                                        if ((chkLayer.Checked == true) && (cmbLayer.SelectedItem.ToString() != ""))
+                                        if ((chkLayer.Checked == true) && (System.Convert.ToString(cmbLayer.SelectedItem) != ""))
                                         {
                                             pl3d.Layer = cmbLayer.SelectedItem.ToString();
                                         }
@@ -119,7 +119,7 @@ namespace Autodesk.Consulting.C3D.ExportForConstruction
                             polysToJoin.Add(pl3d.ObjectId);
                             oIDsToClone.Add(pl3d.ObjectId);
 
-                            if ((chkLayer.Checked == true) && (cmbLayer.SelectedItem.ToString() != ""))
+                            if ((chkLayer.Checked == true) && (System.Convert.ToString(cmbLayer.SelectedItem) != ""))
                             {
                                 pl3d.Layer = cmbLayer.SelectedItem.ToString();
                             }

@@ -24,7 +24,6 @@ namespace Autodesk.Consulting.C3D.ExportForConstruction
             }
         }
 
-        // XMLUtils takes the active drawing when it is first used, so it is reached only once there is one.
         internal static DrawingExport ReadDrawingExport()
         {
             XMLUtils.CreateXMLFile(XMLUtils.xmlFile, "ArrayOfDrawingExport");

@@ -69,8 +69,8 @@ namespace Autodesk.Consulting.C3D.ExportForConstruction
     public static class XMLUtils
     {
 
-        public static Document oDocument = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-        public static string xmlFile = Path.GetDirectoryName(oDocument.Name) + @"\ExportForConstruction.xml";
+        public static Document oDocument => Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+        public static string xmlFile => Path.GetDirectoryName(oDocument.Name) + @"\ExportForConstruction.xml";
         public static List<DrawingExport> dwgs = new List<DrawingExport>();
         public static DrawingExport dwg = new DrawingExport();
 
