@@ -40,24 +40,24 @@ namespace Autodesk.Consulting.C3D.ExportForConstruction
 
         public static void ExportCorridorFeatureLines(ObjectIdCollection polysToJoin, ObjectIdCollection oIDsToClone, Transaction trans, Corridor corr)
         {
-            string lyrNme = "";
+            string featureLineName = "";
 
             for (int i = 0; i < lstCorridorFeatureLines.Items.Count; i++)
             {
                 if (lstCorridorFeatureLines.GetItemCheckState(i) == CheckState.Checked)
                 {
                     // Set the Baseline to only export checked codes
-                    lyrNme = lstCorridorFeatureLines.Items[i].ToString();
+                    featureLineName = lstCorridorFeatureLines.Items[i].ToString();
 
                     foreach (Baseline BaseLn in corr.Baselines)
                     {
                         foreach (FeatureLineCollection FLnCol in BaseLn.MainBaselineFeatureLines.FeatureLineCollectionMap)
                         {
-                            if (FLnCol.FeatureLineCodeInfo.CodeName == lyrNme)
+                            if (FLnCol.FeatureLineCodeInfo.CodeName == featureLineName)
                             {
-                                foreach (CorridorFeatureLine crrFL2 in FLnCol)
+                                foreach (CorridorFeatureLine crrFL in FLnCol)
                                 {
-                                    ObjectIdCollection ids = crrFL2.ExportAsPolyline3dCollection();
+                                    ObjectIdCollection ids = crrFL.ExportAsPolyline3dCollection();
 
                                     foreach (ObjectId oid in ids)
                                     {
@@ -74,7 +74,7 @@ namespace Autodesk.Consulting.C3D.ExportForConstruction
                                         else
                                         {
 
-                                            FeatureLineStyle fs = (FeatureLineStyle)trans.GetObject(crrFL2.StyleId, OpenMode.ForRead);
+                                            FeatureLineStyle fs = (FeatureLineStyle)trans.GetObject(crrFL.StyleId, OpenMode.ForRead);
                                             pl3d.Layer = fs.GetFeatureLineDisplayStylePlan().Layer;
                                         }
                                     }
@@ -89,19 +89,19 @@ namespace Autodesk.Consulting.C3D.ExportForConstruction
         }
         public static void ExportSiteFeatureLines(ObjectIdCollection polysToJoin, ObjectIdCollection oIDsToClone, Transaction trans, BlockTableRecord acBlkTblRec, Autodesk.Civil.DatabaseServices.Site site)
         {
-            string lyrNme = "";
+            string featureLineName = "";
 
             for (int i = 0; i < lstSiteFeatureLines.Items.Count; i++)
             {
                 if (lstSiteFeatureLines.GetItemCheckState(i) == CheckState.Checked)
                 {
-                    lyrNme = lstSiteFeatureLines.Items[i].ToString();
+                    featureLineName = lstSiteFeatureLines.Items[i].ToString();
 
                     foreach (ObjectId FLnID in site.GetFeatureLineIds())
                     {
                         FeatureLine FLn = (FeatureLine)trans.GetObject(FLnID, OpenMode.ForRead);
 
-                        if (FLn.Name == lyrNme)
+                        if (FLn.Name == featureLineName)
                         {
                             Point3dCollection p3DColl = FLn.GetPoints(Autodesk.Civil.FeatureLinePointType.AllPoints);
                             Polyline3d pl3d = new Polyline3d();
