@@ -63,9 +63,7 @@ namespace Autodesk.Consulting.C3D.ExportForConstruction
                                     {
                                         polysToJoin.Add(oid);
                                         oIDsToClone.Add(oid);
-                                        Polyline3d pl3d = new Polyline3d();
-                                        pl3d.SetDatabaseDefaults();
-                                        pl3d = (Polyline3d)oid.GetObject(OpenMode.ForWrite);
+                                        Polyline3d pl3d = (Polyline3d)oid.GetObject(OpenMode.ForWrite);
 
                                         if ((chkLayer.Checked == true) && (System.Convert.ToString(cmbLayer.SelectedItem) != ""))
                                         {
@@ -111,7 +109,7 @@ namespace Autodesk.Consulting.C3D.ExportForConstruction
 
                             for (int j = 0; j < p3DColl.Count; j++)
                             {
-                                PolylineVertex3d plPt = new PolylineVertex3d(new Point3d(p3DColl[j].X, p3DColl[j].Y, p3DColl[j].Z));
+                                PolylineVertex3d plPt = new PolylineVertex3d(p3DColl[j]);
                                 pl3d.AppendVertex(plPt);
                                 trans.AddNewlyCreatedDBObject(plPt, true);
                             }
